@@ -147,7 +147,6 @@ public class TypicalAccidentOperationSceneComponent : SceneComponent
         {
             return;
         }
-        isShowFrame = true;
 
         // Offline mode toggles only the frame entities. InKind mode also toggles the fixed "SX_"
         // entities, the abnormal phenomenon entities and the operation entities. None toggles
@@ -182,6 +181,9 @@ public class TypicalAccidentOperationSceneComponent : SceneComponent
             default:
                 throw new ArgumentOutOfRangeException();
         }
+        // The flag is set after InKindCancelHideMesh runs, because that method only acts while the
+        // frame is hidden.
+        isShowFrame = true;
     }
 
     [AddListenerEvent]
@@ -707,13 +709,14 @@ public class TypicalAccidentOperationSceneComponent : SceneComponent
     [AddListenerEvent]
     private void Accident2Revert()
     {
-        // Accident2 has no first-pass flag, so resetting the rotation and removing the listeners
-        // is enough to allow a rerun.
+        // Accident2 has no first-pass flag, so resetting the rotation, stopping the turn and
+        // removing the listeners is enough to allow a rerun.
         GetEntity<EntityItem>("xfm_peij_24").transform.localEulerAngles = new Vector3(0, 0, 0);
         EntityReleaseProcess("事故2");
         Accident2ButtonRemove();
         HideAbnormalPhenomenonEffect();
         SwitchDefaultMaterial();
+        DeleteTask("事故2旋转到目标位置");
         DeleteTask("事故2动画1");
         DeleteTask("事故2动画2");
         InKindRecovery();
