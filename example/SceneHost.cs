@@ -71,8 +71,9 @@ public class SceneHost
         modelSelect = scene.AddComponent<ModelSelectSceneComponent>();
         modelSelect.operationModel = operationModel;
         deviceToolTip = scene.AddComponent<DeviceToolTipSceneComponent>();
-        scene.AddComponent<TypicalAccidentOperationSceneComponent>().transparentMaterial = new Material { name = "Transparent" };
-        foreach (SceneComponent sceneComponent in new SceneComponent[] { modelSelect, deviceToolTip, scene.GetComponent<TypicalAccidentOperationSceneComponent>() })
+        TypicalAccidentOperationSceneComponent typicalAccident = scene.AddComponent<TypicalAccidentOperationSceneComponent>();
+        typicalAccident.transparentMaterial = new Material { name = "Transparent" };
+        foreach (SceneComponent sceneComponent in new SceneComponent[] { modelSelect, deviceToolTip, typicalAccident })
         {
             sceneComponent.StartComponent();
         }
