@@ -99,7 +99,7 @@ public class CloudPlatform
 	
 
 	/// <summary>
-	/// Builds a query string from the pairs in dictionary enumeration order. Example:
+	/// Builds a query string from the pairs in dictionary enumeration order, each value URL-encoded. Example:
 	/// {"a":"1","b":"2"} gives "?a=1&amp;b=2"; an empty dictionary gives an empty string, so the
 	/// url is sent unchanged.
 	/// </summary>
@@ -113,7 +113,7 @@ public class CloudPlatform
             else
                 str = $"{str}&";
 
-			str = $"{str}{item.Key}={item.Value}";
+			str = $"{str}{item.Key}={Uri.EscapeDataString(item.Value)}";
 		}
 
 		return Regex.Unescape(str);

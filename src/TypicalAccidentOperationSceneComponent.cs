@@ -873,7 +873,8 @@ public class TypicalAccidentOperationSceneComponent : SceneComponent
         Accident3ButtonRemove2();
         SwitchDefaultMaterial();
         HideAbnormalPhenomenonEffect();
-        DeleteTask("事故3旋转到目标位置");
+        GetEntity<EntityItem>("zhafa_pj_8").transform.DOKill();
+        GetEntity<Transform>("mangban").DOKill();
         DeleteTask("事故3动画1");
         DeleteTask("事故3动画2");
         InKindRecovery();

@@ -118,6 +118,25 @@ public class AccidentTests
         Assert.Equal(new Vector3(0, 0, 0), host.Angles("xfm_peij_24"));
         AssertShown(true, "in");
         AssertShown(false, "tx12-2");
+
+        host.Call("Accident3FaultHandlingMethods");
+        host.Click("zhafa_pj_8");
+        PlayerLoop.Step(1);
+        host.Call("Accident3Revert");
+        PlayerLoop.Step(3);
+        Assert.Equal(new Vector3(0, 0, 90), host.Angles("zhafa_pj_8"));
+        Assert.False(Offered("mangban"));
+
+        host.Call("Accident3FaultHandlingMethods");
+        host.Click("zhafa_pj_8");
+        PlayerLoop.Step(3);
+        host.Click("mangban");
+        PlayerLoop.Step(0.5f);
+        host.Call("Accident3Revert");
+        PlayerLoop.Step(1);
+        Assert.Equal(0.4368708f, host.entities["mangban"].transform.localPosition.y);
+        AssertShown(true, "mangban");
+        Assert.False(Offered("zhafa_pj_8"));
     }
 
     [Fact]

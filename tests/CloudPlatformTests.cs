@@ -71,10 +71,10 @@ public class CloudPlatformTests
     {
         RecordingServer server = new RecordingServer(HttpStatusCode.OK, "ok");
 
-        string answer = await CloudPlatform.ExpStep(server.url + "exp/step", "42", "3", "10", "valve", "30");
+        string answer = await CloudPlatform.ExpStep(server.url + "exp/step", "42", "3", "10", "关闭 阀门&a=b", "30");
 
         Assert.Equal("ok", answer);
-        Assert.Equal(("POST", "/exp/step?recordid=42&stepnum=3&stepscore=10&stepdesc=valve&totalScore=30&mode=3&type=study",
+        Assert.Equal(("POST", "/exp/step?recordid=42&stepnum=3&stepscore=10&stepdesc=%E5%85%B3%E9%97%AD%20%E9%98%80%E9%97%A8%26a%3Db&totalScore=30&mode=3&type=study",
             "application/json;charset=utf-8", ""), await server.received);
     }
 
