@@ -19,7 +19,7 @@ public class CloudPlatform
 	{
 		using (UnityWebRequest webRequest = new UnityWebRequest())
 		{
-			webRequest.SetRequestHeader("Content-Type", $"{"application/json"};charset={"utf-8"}");
+			webRequest.SetRequestHeader("Content-Type", "application/json;charset=utf-8");
 			// The JSON string is sent as UTF-8 bytes to match the charset in the header.
 			webRequest.uploadHandler = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(requestJsonData));
 			webRequest.method = "POST";
@@ -29,8 +29,7 @@ public class CloudPlatform
 			// Only the response text is returned; a network or HTTP error status is not checked
 			// before reading it.
 			await webRequest.SendWebRequest();
-			string responseData = webRequest.downloadHandler.text;
-			return responseData;
+			return webRequest.downloadHandler.text;
 		}
 	}
 
@@ -44,17 +43,16 @@ public class CloudPlatform
 	{
 		using (UnityWebRequest webRequest = new UnityWebRequest())
 		{
-			webRequest.SetRequestHeader("Content-Type", $"{"application/json"};charset={"utf-8"}");
+			webRequest.SetRequestHeader("Content-Type", "application/json;charset=utf-8");
 			webRequest.method = "POST";
 			// Parameters travel in the query string, not the body, even though the request is a
 			// POST with a JSON content type.
 			webRequest.url = $"{url}{DictionaryToString(requestData)}";
-			UnityEngine.Debug.Log($"{url}");
+			UnityEngine.Debug.Log(url);
 			webRequest.downloadHandler = new DownloadHandlerBuffer();
 			
             await webRequest.SendWebRequest();
-			string responseData = webRequest.downloadHandler.text;
-			return responseData;
+			return webRequest.downloadHandler.text;
 		}
 	}
 	
@@ -63,7 +61,6 @@ public class CloudPlatform
 	/// </summary>
 	public static async UniTask<string> StartExperiment(string experimentUrl, string itemID, string userId)
 	{
-		string url = experimentUrl;
 		// The key order here is the order the parameters appear in the query string.
 		Dictionary<string, string> requestData = new Dictionary<string, string>
 		{
@@ -73,7 +70,7 @@ public class CloudPlatform
 			{"key", "YOUR_PLATFORM_KEY"},
 		};
 
-		return await SendRequest(url, requestData);
+		return await SendRequest(experimentUrl, requestData);
 	}
 
 	/// <summary>
@@ -82,7 +79,6 @@ public class CloudPlatform
 	public static async UniTask<string> ExpStep(string expStepUrl, string recordId, string stepNum, 
 		string stepScore, string stepDesc, string totalScore)
 	{
-		string url = expStepUrl;
 		Dictionary<string, string> requestData = new Dictionary<string, string>
 		{
 			{"recordid", recordId},
@@ -94,7 +90,7 @@ public class CloudPlatform
 			{"type", "study"},
 		};
 
-		return await SendRequest(url, requestData);
+		return await SendRequest(expStepUrl, requestData);
 	}
 	
 
