@@ -577,7 +577,7 @@ public class TypicalAccidentOperationSceneComponent : SceneComponent
         }
         // Everything shown under the "事故1动画" group is released together by EntityReleaseProcess in
         // Accident1Revert.
-        DisplayEntity("事故1动画", true, new string[] { "tx2-2", "tx15-3" });
+        DisplayEntity("事故1动画", true, "tx2-2", "tx15-3");
         GetEntity<Animator>("tx2-2").enabled = true;
         // The effects appear in stages at 0.5, 2.5, 4.5 and 7.5 s. At 8.5 s the flag flips and the
         // reverse pass begins.
