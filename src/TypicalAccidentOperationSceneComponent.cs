@@ -711,7 +711,7 @@ public class TypicalAccidentOperationSceneComponent : SceneComponent
     {
         // Accident2 has no first-pass flag, so resetting the rotation, stopping the turn and
         // removing the listeners is enough to allow a rerun.
-        GetEntity<EntityItem>("xfm_peij_24").transform.localEulerAngles = new Vector3(0, 0, 0);
+        GetEntity<EntityItem>("xfm_peij_24").transform.localEulerAngles = Vector3.zero;
         EntityReleaseProcess("事故2");
         Accident2ButtonRemove();
         HideAbnormalPhenomenonEffect();
@@ -1021,7 +1021,7 @@ public class TypicalAccidentOperationSceneComponent : SceneComponent
         // The flags are cleared so that the next run requires both valves to be clicked again.
         accident4Gate1 = false;
         accident4Gate2 = false;
-        GetEntity<EntityItem>("zhafa_pj_8 2").transform.localEulerAngles = new Vector3(0f, 0f, 0f);
+        GetEntity<EntityItem>("zhafa_pj_8 2").transform.localEulerAngles = Vector3.zero;
         Accident4ButtonRemove1();
         Accident4ButtonRemove2();
         Accident4ButtonRemove3();
